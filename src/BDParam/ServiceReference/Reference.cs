@@ -20,6 +20,7 @@ namespace KBpParfvBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKBpParfvWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKBpParfvWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKBpParfvWCF/AS_GetParams", ReplyAction="http://kactus/IKBpParfvWCF/AS_GetParamsResponse")]
