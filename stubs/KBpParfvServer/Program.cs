@@ -1,7 +1,6 @@
 // Stand-in for the application server: hosts IKBpParfvWCF over net.tcp under Mono,
 // with its data in one in-memory SQLite database shared by all sessions.
 using System;
-using System.IO;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;

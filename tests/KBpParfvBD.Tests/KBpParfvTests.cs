@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using KBpParfvBD;
 using Xunit;
 
 namespace KBpParfvBD.Tests
