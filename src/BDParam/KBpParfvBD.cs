@@ -299,13 +299,13 @@ namespace KBpParfvBD
             {
                 p_data_out = 0;
                 p_txtError = exec.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException exec)
             {
                 p_data_out = 0;
                 p_txtError = exec.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exec)
             {

@@ -34,7 +34,7 @@ namespace KBpParfvBD.Tests
             string port = Server.FreePort();
             client.Set_Appserver("localhost", port);
 
-            Assert.Equal(0, client.ProgramLogin(new object[] { "usuario", "clave" }, out object data, out string error));
+            Assert.Equal(1, client.ProgramLogin(new object[] { "usuario", "clave" }, out object data, out string error));
             Assert.Contains("net.tcp://localhost:" + port + "/KBpParfvWCF", error);
         }
 
@@ -201,7 +201,15 @@ namespace KBpParfvBD.Tests
         {
             KBpParfv client = Connect("ana");
             server.Kill();
-            server.Start();
+            try
+            {
+                COMException lost = Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "SELECT 0" }, out object rows, out string error));
+                Assert.Contains("net.tcp://localhost:" + server.Port + "/KBpParfvWCF", lost.Message);
+            }
+            finally
+            {
+                server.Start();
+            }
             object parameters = DBNull.Value, owner = null;
             Assert.Equal(new object[] { new object[] { 1L } }, client.AS_GetRecords("", -1, out int count, 0, "SELECT 1", ref parameters, ref owner));
 
