@@ -72,17 +72,7 @@ namespace KBpParfvBD
             }
             catch (System.TimeoutException exec)
             {
-                InicializaServer();
-                Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (Result == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return Result;
-                }
+                throw new COMException(exec.GetType().FullName + Message);
             }
             catch (Exception exec)
             {
@@ -514,13 +504,7 @@ namespace KBpParfvBD
             }
             catch (System.TimeoutException exec)
             {
-                InicializaServer();
-
-                object[] in_data_in = (object[])pDataIN;
-                object[] in_data_out;
-                int ret = com.EjecutarSQL(in_data_in, out in_data_out, out pStError);
-                pDataOUT = (object)in_data_out;
-                return ret;
+                throw new System.Runtime.InteropServices.COMException(exec.GetType().FullName + "  " + Message);
             }
             catch (Exception exec)
             {
