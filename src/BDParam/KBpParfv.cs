@@ -7,7 +7,7 @@ namespace KBpParfvBD
     [Guid("2241A683-5DB9-4E54-A57F-5E35DAC47609")]
     public interface IAppServerFacade
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         System.DateTime BuscarFechaServidor();

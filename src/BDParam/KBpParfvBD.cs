@@ -13,7 +13,7 @@ namespace KBpParfvBD
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private IKBpParfvWCF com;
         private Object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_host, g_port;
 
 
         public KBpParfv()
@@ -22,17 +22,17 @@ namespace KBpParfvBD
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKBpParfvWCF>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new ServiceWrapper<IKBpParfvWCF>(host, port).Channel;
         }
 
         public object AS_ApplyUpdates(string ProviderName, Object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
