@@ -278,7 +278,7 @@ namespace KBpParfvBD
 
                 int ret = com.ProgramLogin(in_data_in, out in_data_out, out p_txtError);
 
-                p_data_out = (object)in_data_out;
+                p_data_out = in_data_out;
                 return ret;
             }
             catch (System.ServiceModel.FaultException exec)
@@ -321,7 +321,7 @@ namespace KBpParfvBD
                 object[] in_data_out;
 
                 int ret = com.Generic(vL_DataIN, out in_data_out);
-                pDataOUT = (object)in_data_out;
+                pDataOUT = in_data_out;
 
                 return ret;
             }
@@ -406,7 +406,7 @@ namespace KBpParfvBD
                 object[] in_data_out;
                 com.BuscarPathProgramaArreglo(in_data_in, pStParams, pStTipUsua, pStCodUsua, out in_data_out);
 
-                pDataOUT = (object)in_data_out;
+                pDataOUT = in_data_out;
             }
             catch (System.ServiceModel.FaultException exec)
             {
@@ -432,8 +432,7 @@ namespace KBpParfvBD
             {
                 object[] in_data_in = (object[])pDataIN;
 
-                int ret = com.GenerarRMT(in_data_in);
-                return ret;
+                return com.GenerarRMT(in_data_in);
             }
             catch (System.ServiceModel.FaultException exec)
             {
@@ -485,7 +484,7 @@ namespace KBpParfvBD
                 object[] in_data_in = (object[])pDataIN;
                 object[] in_data_out;
                 int ret = com.EjecutarSQL(in_data_in, out in_data_out, out pStError);
-                pDataOUT = (object)in_data_out;
+                pDataOUT = in_data_out;
                 return ret;
             }
             catch (System.ServiceModel.FaultException exec)
@@ -499,7 +498,7 @@ namespace KBpParfvBD
                 object[] in_data_in = (object[])pDataIN;
                 object[] in_data_out;
                 int ret = com.EjecutarSQL(in_data_in, out in_data_out, out pStError);
-                pDataOUT = (object)in_data_out;
+                pDataOUT = in_data_out;
                 return ret;
             }
             catch (System.TimeoutException exec)
